@@ -1,0 +1,7 @@
+namespace com.evrivo.lib.parametrages.Commons.Attributes
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public class ParameterAddAttribute : Attribute
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace com.evrivo.lib.parametrages.Commons.Enums
+{
+    public enum EParameterDisplayType
+    {
+        standard
+    }
+}

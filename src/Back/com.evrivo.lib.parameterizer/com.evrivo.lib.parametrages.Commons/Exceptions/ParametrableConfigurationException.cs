@@ -1,0 +1,9 @@
+namespace com.evrivo.lib.parametrages.Commons.Exceptions
+{
+    public class ParametrableConfigurationException : Exception
+    {
+        public ParametrableConfigurationException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace com.evrivo.lib.parametrages.Commons.Exceptions
+{
+    public class ParametrableRequiredException : Exception
+    {
+        public ParametrableRequiredException(string message) : base(message)
+        {
+        }
+    }
+}
