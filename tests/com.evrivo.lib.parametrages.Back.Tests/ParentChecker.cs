@@ -3,7 +3,7 @@ using Microsoft.EntityFrameworkCore;
 
 namespace com.evrivo.lib.parametrages.Back.Tests
 {
-    /// <summary>A parent still used by a child may not be deleted.</summary>
+    /// <summary>Un parent qui a encore un enfant ne peut pas être supprimé.</summary>
     public class ParentChecker : IDataChecker<Parent>
     {
         private readonly DbContext _context;
