@@ -57,7 +57,7 @@ namespace com.evrivo.lib.parametrages.Back.Tests
 
             Assert.True(header.Addable);
             Assert.True(header.Deletable);
-            Assert.Equal(new[] {"Nom Name text True *", "Code Code text False pdf,png"},
+            Assert.Equal(new[] {"Nom Name text True *", "Code Code text False pdf,png", "Enfants ChildIds multiSelect False *"},
                 header.EntityHeaders.Select(h => $"{h.Name} {h.PropertyName} {h.EParameterType} {h.IsRequired} {h.DocTypes}"));
             Assert.Equal("ParentId", header.ChildsData[ChildType]);
         }
@@ -68,8 +68,8 @@ namespace com.evrivo.lib.parametrages.Back.Tests
             var parents = (ParameterEntitiesData<Parent>) await _service.GetParameterEntities(ParentType, AssemblyName);
             var children = (ParameterEntitiesData<Child>) await _service.GetParameterEntities(ChildType, AssemblyName);
 
-            Assert.Equal(new[] {"p1 Un A False", "p2 Deux B True"},
-                parents.Datas.Select(d => $"{d.Data.Id} {d.Data.Name} {d.Data.Code} {d.CanBeDeleted}").Order());
+            Assert.Equal(new[] {"p1 Un A False Enfant", "p2 Deux B True "},
+                parents.Datas.Select(d => $"{d.Data.Id} {d.Data.Name} {d.Data.Code} {d.CanBeDeleted} {d.ForeignData["Enfants"]}").Order());
             var child = Assert.Single(children.Datas);
             Assert.Equal("c1 Enfant p1", $"{child.Data.Id} {child.Data.Label} {child.Data.ParentId}");
             Assert.Equal("Un", child.ForeignData["Parent"]);
@@ -81,6 +81,7 @@ namespace com.evrivo.lib.parametrages.Back.Tests
             var values = await _service.GetSelectValues(ChildType, AssemblyName, "Parent");
 
             Assert.Equal(new Dictionary<string, string> {{"p1", "Un"}, {"p2", "Deux"}}, values);
+            Assert.Equal(new Dictionary<string, string> {{"c1", "Enfant"}}, await _service.GetSelectValues(ParentType, AssemblyName, "Enfants"));
         }
 
         [Fact]

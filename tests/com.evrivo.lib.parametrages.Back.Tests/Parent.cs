@@ -1,4 +1,5 @@
 using com.evrivo.lib.parametrages.Commons.Attributes;
+using com.evrivo.lib.parametrages.Commons.Enums;
 using com.evrivo.lib.parametrages.Commons.Interfaces;
 
 namespace com.evrivo.lib.parametrages.Back.Tests
@@ -18,5 +19,10 @@ namespace com.evrivo.lib.parametrages.Back.Tests
         [ParameterUnique]
         [ParameterDocType("pdf", "png")]
         public string? Code { get; set; }
+
+        [ParameterEdit(DisplayName = "Enfants", EParameterType = EParameterType.multiSelect, EntityAttributeName = nameof(Children), EntityPropertyName = nameof(Child.Label))]
+        public string? ChildIds { get; set; }
+
+        public List<Child> Children { get; set; } = new();
     }
 }

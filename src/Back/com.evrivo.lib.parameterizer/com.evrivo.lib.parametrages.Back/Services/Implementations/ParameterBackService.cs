@@ -147,6 +147,10 @@ namespace com.evrivo.lib.parametrages.Back.Services.Implementations
                         var name = obj?.GetType().GetProperties().FirstOrDefault(p => p.Name == editAttribute.EditAttribute.EntityPropertyName);
 
                         var data = name != null ? name.GetValue(obj) : "";
+                        if (obj is IEnumerable<object> items)
+                        {
+                            data = string.Join(", ", items.Select(item => item.GetType().GetProperty(editAttribute.EditAttribute.EntityPropertyName)?.GetValue(item)));
+                        }
                         linkedEntities.Add(editAttribute.EditAttribute.DisplayName, data?.ToString() ?? "");
                     }
                 }
@@ -187,6 +191,10 @@ namespace com.evrivo.lib.parametrages.Back.Services.Implementations
             }
 
             var entityType = type.GetProperty(attribute.EntityAttributeName).PropertyType;
+            if (attribute.EParameterType == EParameterType.multiSelect)
+            {
+                entityType = entityType.GetGenericArguments()[0];
+            }
 
             var methodInfo = GetGenericMethodInfo(entityType, nameof(GetSelectValues2), new[] {typeof(string)});
 
