@@ -1,7 +1,7 @@
-using Anum.Ioc;
 using com.evrivo.lib.parametrages.Back.Services.Implementations;
 using com.evrivo.lib.parametrages.Commons.DataChecker;
 using com.evrivo.lib.parametrages.Commons.Exceptions;
+using Lamar;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Nabu.Data;

@@ -1,8 +1,8 @@
-using Anum.Ioc;
 using com.evrivo.lib.parametrages.Back.Services.Implementations;
 using com.evrivo.lib.parametrages.Commons.DataChecker;
 using com.evrivo.lib.parametrages.Commons.DataObjects;
 using com.evrivo.lib.parametrages.Commons.Exceptions;
+using Lamar;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;

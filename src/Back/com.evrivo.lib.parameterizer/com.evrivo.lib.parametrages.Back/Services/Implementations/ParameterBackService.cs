@@ -12,7 +12,7 @@ using Nabu.Data.Querying;
 using System.Linq.Dynamic.Core;
 using System.Linq.Expressions;
 using System.Reflection;
-using Anum.Ioc;
+using Lamar;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 
