@@ -196,14 +196,14 @@ namespace com.evrivo.lib.parametrages.Back.Services.Implementations
                 entityType = entityType.GetGenericArguments()[0];
             }
 
-            var methodInfo = GetGenericMethodInfo(entityType, nameof(GetSelectValues2), new[] {typeof(string)});
+            var methodInfo = GetGenericMethodInfo(entityType, nameof(GetEntityValues), new[] {typeof(string)});
 
             var data = (methodInfo.Invoke(this, new object[] {attribute.EntityPropertyName}) as Task)!;
             await data;
             return data.GetType().GetProperty("Result").GetValue(data) as Dictionary<string, string>;
         }
 
-        public async Task<Dictionary<string, string>> GetSelectValues2<T>(string propertyName)
+        public async Task<Dictionary<string, string>> GetEntityValues<T>(string propertyName)
             where T : class, IEntity, new()
         {
             await using (var serviceProvider = _serviceRegistry.BuildServiceProvider(true))
