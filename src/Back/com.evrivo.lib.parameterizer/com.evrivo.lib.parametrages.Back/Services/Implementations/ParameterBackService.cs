@@ -33,14 +33,14 @@ namespace com.evrivo.lib.parametrages.Back.Services.Implementations
             public ParameterEditAttribute EditAttribute { get; set; }
         }
 
-        private System.Reflection.MethodInfo GetGenericMethodInfo(Type type, string methodId, Type[]? types = null)
+        private MethodInfo GetGenericMethodInfo(Type type, string methodName, Type[]? types = null)
         {
             if (types == null)
             {
                 types = new Type[0];
             }
             var methodInfo = typeof(ParameterBackService)
-                .GetMethod(methodId, BindingFlags.Instance | BindingFlags.Public, null, types, null)
+                .GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public, null, types, null)
                 ?.MakeGenericMethod(type);
             if (methodInfo == null)
             {
@@ -75,12 +75,12 @@ namespace com.evrivo.lib.parametrages.Back.Services.Implementations
                 var dao = scopeProvider.GetService<IDao>()!;
 
                 var parameterEditAttributes = new List<PropertyEditAttribute>();
-                foreach (var attribute in typeof(T).GetProperties())
+                foreach (var property in typeof(T).GetProperties())
                 {
-                    var pa = attribute.GetCustomAttribute<ParameterEditAttribute>();
+                    var pa = property.GetCustomAttribute<ParameterEditAttribute>();
                     if (pa != null)
                     {
-                        parameterEditAttributes.Add(new PropertyEditAttribute() {PropertyInfo = attribute, EditAttribute = pa});
+                        parameterEditAttributes.Add(new PropertyEditAttribute() {PropertyInfo = property, EditAttribute = pa});
                     }
                 }
 
@@ -289,8 +289,7 @@ namespace com.evrivo.lib.parametrages.Back.Services.Implementations
 
                     foreach (var item in GetParameterHeader(typeof(T)).EntityHeaders)
                     {
-                        var ti = typeof(T);
-                        var prop = ti.GetProperty(item.PropertyName);
+                        var prop = typeof(T).GetProperty(item.PropertyName);
                         var value = prop?.GetValue(data);
 
                         if (prop == null)
@@ -405,7 +404,7 @@ namespace com.evrivo.lib.parametrages.Back.Services.Implementations
                 if (editAttribute != null)
                 {
                     var docType = propertyInfo?.GetCustomAttribute<ParameterDocTypeAttribute>();
-                    var heads = docType != null ? String.Join(",", docType.Types) : "*";
+                    var docTypes = docType != null ? String.Join(",", docType.Types) : "*";
 
                     var required = propertyInfo?.GetCustomAttribute<ParameterRequiredAttribute>() != null;
 
@@ -417,7 +416,7 @@ namespace com.evrivo.lib.parametrages.Back.Services.Implementations
                         PropertyName = propertyInfo.Name,
                         EntityAttributeName = editAttribute.EntityAttributeName,
                         IsRequired = required,
-                        DocTypes = heads
+                        DocTypes = docTypes
                     });
                 }
             }
